@@ -798,6 +798,20 @@ namespace PopulateMSI
             return retcontainschecks;
         }
 
+        /// <summary>
+        /// The wildcards of the box, delimited by ';', each as an anchored regular expression that
+        /// ignores case: "*.txt" gives "(?i)^.*\.txt$".
+        /// </summary>
+        private string[] GetWildcards()
+        {
+            string[] wildcards = Wildcards.Text.Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < wildcards.Length; i++)
+            {
+                wildcards[i] = "(?i)^" + Regex.Escape(wildcards[i].Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$";
+            }
+            return wildcards;
+        }
+
         private void CheckNodes_Click(object sender, System.EventArgs e)
         {
             this.Cursor = Cursors.WaitCursor;

@@ -42,6 +42,7 @@ namespace PopulateMSI
 		private bool PartialSave;
 
 		private About about;
+		private LicenseKey.LicenseKeyStruct licKeyInfo;
 
 		private System.Threading.AutoResetEvent AbortEvent;
 
