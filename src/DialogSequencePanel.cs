@@ -146,7 +146,7 @@ namespace PopulateMSI {
         for(int node_index=0;node_index < xmlNodes;node_index++)
         {
           XPATH_NODE=
-            string.Format(@"/POPULATEMSI/UI/DIALOGSEQUENCE/NAME[{0}]", node_index);
+            string.Format(@"/POPULATEMSI/UI/DIALOGSEQUENCE/NAME[{0}]", node_index + 1);
           node=   // return node contents
             Parent.businessfacade.QueryXMLNode( XPATH_NODE);
 

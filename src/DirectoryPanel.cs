@@ -393,9 +393,9 @@ namespace PopulateMSI
             TreeNode fnode;
             BusinessFacade.DirectoryItem diritem = new BusinessFacade.DirectoryItem();
 
-            // Splits at the last backslash. For example, "C:\src\app" gives Path "C:\src" and Name
+            // Splits at the last path separator. For example, "C:\src\app" gives Path "C:\src" and Name
             // "app".
-            i = newFile.LastIndexOf("\\");
+            i = newFile.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             diritem.Path = newFile.Substring(0, i);
             diritem.Name = newFile.Substring(i + 1);
             diritem.ShortName = Utils.GenerateShortName(newFile);
@@ -442,9 +442,9 @@ namespace PopulateMSI
             fnode.Text      = dirname;
             fnode.Tag       = diritem;
 
-            // The root is looked up by its name with a leading backslash, the same relative form
+            // The root is looked up by its name with a leading path separator, the same relative form
             // the subfolders use.
-            if (((PopulateMSIForm)Parent).businessfacade.FindDirectory("\\" + dirname, diritem))
+            if (((PopulateMSIForm)Parent).businessfacade.FindDirectory(System.IO.Path.DirectorySeparatorChar + dirname, diritem))
             {
                 diritem.Path = ((PopulateMSIForm)Parent).businessfacade.QueryXMLNode("/POPULATEMSI/INSTALL/DIRECTORY/LOCALPATH");
                 fnode.Checked = true;
@@ -452,7 +452,7 @@ namespace PopulateMSI
             DirectoryTree.Nodes.Add(fnode);
             // The root's children are read from the disk location of the root, which is Path plus
             // Name.
-            LoadTreeNodeSubDirectories(DirectoryTree.Nodes[0], diritem.Path + "\\" + diritem.Name);
+            LoadTreeNodeSubDirectories(DirectoryTree.Nodes[0], diritem.Path + System.IO.Path.DirectorySeparatorChar + diritem.Name);
             DirectoryTree.Nodes[0].Expand();
             DirectoryTree.SelectedNode = DirectoryTree.Nodes[0];
             DirectoryTree.Focus();
@@ -551,7 +551,7 @@ namespace PopulateMSI
             directorylist = System.IO.Directory.GetDirectories(fullpath);
             foreach (string nextdir in directorylist)
             {
-                i = nextdir.LastIndexOf("\\");
+                i = nextdir.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 path = nextdir.Substring(0, i);
                 name = nextdir.Substring(i + 1);
                 diritem = new BusinessFacade.DirectoryItem();
@@ -595,7 +595,7 @@ namespace PopulateMSI
             filelist = System.IO.Directory.GetFiles(Path);
             foreach (string nextfile in filelist)
             {
-                i = nextfile.LastIndexOf("\\");
+                i = nextfile.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 name = nextfile.Substring(i + 1);
                 fileitem = new BusinessFacade.FileItem();
                 filenode = new TreeNode();

@@ -509,7 +509,7 @@ namespace PopulateMSI
 			{
 				PopulateMSIForm populatemsiform = this.Parent as PopulateMSIForm;
 				BusinessFacade.DirectoryItem directoryitem = node.Tag as BusinessFacade.DirectoryItem;
-				string componentname = Utils.BuildComponentNameFromPath(directoryitem.Path + "\\" + directoryitem.Name);
+				string componentname = Utils.BuildComponentNameFromPath(directoryitem.Path + Path.DirectorySeparatorChar + directoryitem.Name);
 
 				// Conditions for assocoation of components are 
 				//	1. Have Files

@@ -429,8 +429,8 @@ namespace PopulateMSI
 
 				Text = FilePath + " - " + Application.ProductName;
 
-				// FilePath needs a backslash: "C:\proj\app.xml" stores "C:\proj" as ProjectPath.
-				int LastSlash = FilePath.LastIndexOf('\\');
+				// FilePath needs a path separator: "C:\proj\app.xml" stores "C:\proj" as ProjectPath.
+				int LastSlash = FilePath.LastIndexOf(Path.DirectorySeparatorChar);
 				businessfacade.SetUserConfigItem("ProjectPath", FilePath.Substring(0, LastSlash));
 
 				foreach (IPanelInterface panel in Panels)
@@ -544,7 +544,7 @@ namespace PopulateMSI
 			}
 
 			// Get path of executable to generate msi
-			string PopulateMSIGenPath = Application.StartupPath + "\\PopulateMSIGen.exe";
+			string PopulateMSIGenPath = Application.StartupPath + Path.DirectorySeparatorChar + "PopulateMSIGen.exe";
 			try
 			{
 				string CabFilePath;
@@ -604,7 +604,7 @@ namespace PopulateMSI
 			string MakeCabPath = "MakeCab.exe";
 
 			// Get path of MakeCab ddf file
-			string DdfFilePath = outputfilepanel.GetOutputFilePath() + @"\" + headerpanel.GetProjectName() + ".ddf";
+			string DdfFilePath = outputfilepanel.GetOutputFilePath() + Path.DirectorySeparatorChar + headerpanel.GetProjectName() + ".ddf";
 			logpanel.Append("Generating CAB file");
 
 			string Arguments =  "/f \"" + DdfFilePath + "\"";
@@ -654,7 +654,7 @@ namespace PopulateMSI
 			string MergeModuleFullPath;
 
 			string ProjectName = headerpanel.GetProjectName();
-			string ddfFile = outputfilepanel.GetOutputFilePath() + @"\" + headerpanel.GetProjectName() + ".ddf";
+			string ddfFile = outputfilepanel.GetOutputFilePath() + Path.DirectorySeparatorChar + headerpanel.GetProjectName() + ".ddf";
 
 			try
 			{
@@ -676,7 +676,7 @@ namespace PopulateMSI
 
 				MsmMergeTypeLib.MsmMergeClass msm = new MsmMergeTypeLib.MsmMergeClass();
 
-				CabinetFile = Temp + @"\PopulateMSIMSM.cab";
+				CabinetFile = Temp + Path.DirectorySeparatorChar + "PopulateMSIMSM.cab";
 
 				// The MSI opened here is the one written by the first generator run.
 				msm.OpenDatabase(outputfilepanel.GetMsiFilePath());
@@ -688,7 +688,7 @@ namespace PopulateMSI
 
 					MergeModuleFilePath = this.businessfacade.QueryXMLNode(ModuleXml + Tag + "/LOCALPATH");
 					MergeModuleFile = this.businessfacade.QueryXMLNode(ModuleXml + Tag + "/NAME");
-					MergeModuleFullPath = MergeModuleFilePath + @"\" + MergeModuleFile;
+					MergeModuleFullPath = MergeModuleFilePath + Path.DirectorySeparatorChar + MergeModuleFile;
 
 					msm.OpenModule(MergeModuleFullPath, 1033);
 
@@ -740,7 +740,7 @@ namespace PopulateMSI
 
 		private void SaveLogfile()
 		{
-			using (System.IO.StreamWriter sw = new System.IO.StreamWriter(outputfilepanel.GetOutputFilePath() + @"\" + headerpanel.GetProjectName() + ".log"))
+			using (System.IO.StreamWriter sw = new System.IO.StreamWriter(outputfilepanel.GetOutputFilePath() + Path.DirectorySeparatorChar + headerpanel.GetProjectName() + ".log"))
 			{
 				sw.WriteLine(Application.ProductName + " Install Build Log");
 				sw.WriteLine("Copyright 2005 " + Application.CompanyName);
@@ -759,7 +759,7 @@ namespace PopulateMSI
 			// Any failure ends cleanup silently, skipping the deletes after it.
 			try
 			{
-				using (System.IO.StreamReader sr = new System.IO.StreamReader(outputfilepanel.GetOutputFilePath() + @"\" + headerpanel.GetProjectName() + ".ddf"))
+				using (System.IO.StreamReader sr = new System.IO.StreamReader(outputfilepanel.GetOutputFilePath() + Path.DirectorySeparatorChar + headerpanel.GetProjectName() + ".ddf"))
 				{
 					// Peek returns -1 at end of file, which ends the loop.
 					while (sr.Peek() > 0)
@@ -776,10 +776,10 @@ namespace PopulateMSI
 					}
 				}
 			
-				System.IO.File.Delete(Application.StartupPath + "\\setup.inf");
-				System.IO.File.Delete(Application.StartupPath + "\\setup.rpt");
-				System.IO.File.Delete(outputfilepanel.OutputFilePath.Text + "\\" + headerpanel.ProjName.Text + ".cab");
-				System.IO.File.Delete(outputfilepanel.OutputFilePath.Text + "\\" + headerpanel.ProjName.Text + ".ddf");
+				System.IO.File.Delete(Application.StartupPath + Path.DirectorySeparatorChar + "setup.inf");
+				System.IO.File.Delete(Application.StartupPath + Path.DirectorySeparatorChar + "setup.rpt");
+				System.IO.File.Delete(outputfilepanel.OutputFilePath.Text + Path.DirectorySeparatorChar + headerpanel.ProjName.Text + ".cab");
+				System.IO.File.Delete(outputfilepanel.OutputFilePath.Text + Path.DirectorySeparatorChar + headerpanel.ProjName.Text + ".ddf");
 
 			}
 			catch
@@ -1134,9 +1134,9 @@ namespace PopulateMSI
 			BusinessFacade.DirectoryItem ParentTag = (BusinessFacade.DirectoryItem) parentnode.Parent.Tag;
 			// The file's disk location is the parent's Path plus its Name: Path "C:\src", Name
 			// "bin" and file "a.dll" give C:\src\bin\a.dll.
-			string ParentPath = ParentTag.Path + @"\" + ParentTag.Name;
+			string ParentPath = ParentTag.Path + Path.DirectorySeparatorChar + ParentTag.Name;
 			
-			FileInfo fileinfo = new FileInfo(ParentPath + @"\" + fi.Name);
+			FileInfo fileinfo = new FileInfo(ParentPath + Path.DirectorySeparatorChar + fi.Name);
 
 			AddXMLNode(FILE, "NAME", fi.Name);
 
@@ -1188,7 +1188,7 @@ namespace PopulateMSI
 				// The full path feeds the ICON support-file entries, while the file element keeps
 				// only the name: "C:\ico\app.ico" gives "app.ico".
 				supportfilepanel.IconFiles.Items.Add(fi.IconFilePath);
-				int LastSlash = fi.IconFilePath.LastIndexOf(@"\");
+				int LastSlash = fi.IconFilePath.LastIndexOf(Path.DirectorySeparatorChar);
 				AddXMLNode(FILE, "ICON", fi.IconFilePath.Substring(LastSlash + 1));
 			}
 
@@ -1249,9 +1249,9 @@ namespace PopulateMSI
 			string Name;
 			int Pos;
 
-			// The path is split at the last backslash: "C:\reg\app.reg" gives LOCALPATH "C:\reg"
-			// and NAME "app.reg". With no backslash, LOCALPATH is empty.
-			Pos = supportfilepanel.RegistryFile.Text.LastIndexOf("\\");
+			// The path is split at the last path separator: "C:\reg\app.reg" gives LOCALPATH "C:\reg"
+			// and NAME "app.reg". With no separator, LOCALPATH is empty.
+			Pos = supportfilepanel.RegistryFile.Text.LastIndexOf(Path.DirectorySeparatorChar);
 
 			if (Pos != -1)
 			{
@@ -1287,7 +1287,7 @@ namespace PopulateMSI
 			int Pos;
 
 			// This uses the same split as the registry file.
-			Pos = supportfilepanel.LicenseFile.Text.LastIndexOf("\\");
+			Pos = supportfilepanel.LicenseFile.Text.LastIndexOf(Path.DirectorySeparatorChar);
 
 			if (Pos != -1)
 			{
@@ -1321,7 +1321,7 @@ namespace PopulateMSI
 			int Pos;
 
 			// This uses the same split as the registry file.
-			Pos = supportfilepanel.LaunchExe.Text.LastIndexOf("\\");
+			Pos = supportfilepanel.LaunchExe.Text.LastIndexOf(Path.DirectorySeparatorChar);
 
 			if (Pos != -1)
 			{
@@ -1359,7 +1359,7 @@ namespace PopulateMSI
 				ICON = AddXMLNode(parentelement, "ICON", "");
 				ElementLevel++;
 
-				Pos = s.LastIndexOf("\\");
+				Pos = s.LastIndexOf(Path.DirectorySeparatorChar);
 
 				if (Pos != -1)
 				{
@@ -1394,7 +1394,7 @@ namespace PopulateMSI
 				MERGEMODULE = AddXMLNode(parentelement, "MERGEMODULE", "");
 				ElementLevel++;
 
-				Pos = s.LastIndexOf("\\");
+				Pos = s.LastIndexOf(Path.DirectorySeparatorChar);
 
 				if (Pos != -1)
 				{
@@ -1591,7 +1591,7 @@ namespace PopulateMSI
 
 						if (saveFileDialog.ShowDialog () == DialogResult.OK) 
 						{ 
-							LastSlash = saveFileDialog.FileName.LastIndexOf('\\');
+							LastSlash = saveFileDialog.FileName.LastIndexOf(Path.DirectorySeparatorChar);
 							businessfacade.SetUserConfigItem("ProjectPath", saveFileDialog.FileName.Substring(0, LastSlash));
 							outputfilepanel.ProjectFilePath.Text = saveFileDialog.FileName;
 
@@ -1774,8 +1774,11 @@ namespace PopulateMSI
 			else
 			{
 				// Closing the About box without a valid key closes the main window, which still
-				// runs the unsaved-project prompt in PopulateMSIForm_Closing.
+				// runs the unsaved-project prompt in PopulateMSIForm_Closing. Mono ignores Close on a
+				// disabled window, so the window is enabled for the close alone.
+				this.Enabled = true;
 				Close();
+				this.Enabled = false;
 			}
 		}
 		/*
@@ -1807,7 +1810,7 @@ namespace PopulateMSI
 			// unchanged.
 			if (HelpWeb.IndexOf(":") == -1)
 			{
-				HelpWeb = Application.StartupPath + "\\" + HelpWeb;
+				HelpWeb = Application.StartupPath + Path.DirectorySeparatorChar + HelpWeb;
 			}
 
 			PopulateMSI.Utils.LaunchBrower(HelpWeb);

@@ -335,11 +335,11 @@ namespace PopulateMSI
 			szTemp = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/REGFILE/NAME");
 			// A missing NAME node leaves the fields untouched, so this relies on InitPanel having
 			// cleared them first. The stored path is split into LOCALPATH and NAME and is rejoined
-			// here with a backslash.
+			// here with the path separator.
 			if (szTemp.Length > 0)
 			{
 				RegistryFile.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/REGFILE/LOCALPATH");
-				RegistryFile.Text += "\\";
+				RegistryFile.Text += Path.DirectorySeparatorChar;
 				RegistryFile.Text += szTemp;
 				RegistryFileShortName.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/REGFILE/SHORTNAME");
 				RegistryFileComponent.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/REGFILE/COMPONENT");
@@ -350,7 +350,7 @@ namespace PopulateMSI
 			if (szTemp.Length > 0)
 			{
 				LicenseFile.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/LICENSEFILE/LOCALPATH");
-				LicenseFile.Text += "\\";
+				LicenseFile.Text += Path.DirectorySeparatorChar;
 				LicenseFile.Text += szTemp;
 				LicenseFileShortName.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/LICENSEFILE/SHORTNAME");
 			}
@@ -360,7 +360,7 @@ namespace PopulateMSI
 			if (szTemp.Length > 0)
 			{
 				LaunchExe.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/LAUNCHEXE/LOCALPATH");
-				LaunchExe.Text += "\\";
+				LaunchExe.Text += Path.DirectorySeparatorChar;
 				LaunchExe.Text += szTemp;
 				LaunchExeShortName.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/LAUNCHEXE/SHORTNAME");
 				LaunchExeParameters.Text = pmsiForm.businessfacade.QueryXMLNode("/POPULATEMSI/SUPPORTFILES/LAUNCHEXE/PARAMETERS");
@@ -378,7 +378,7 @@ namespace PopulateMSI
 				szFileName = pmsiForm.businessfacade.QueryXMLNode(qname + szTemp + "/NAME");
 				// The list holds the full path rebuilt as LOCALPATH + "\" + NAME, the same shape
 				// the browse button adds.
-				MergeModuleList.Items.Add(szPath + "\\" + szFileName);
+				MergeModuleList.Items.Add(szPath + Path.DirectorySeparatorChar + szFileName);
 			}
 		}
 

@@ -5,7 +5,6 @@
 // The module's own tables are not merged into the package.
 using System;
 using System.Collections;
-using System.Diagnostics;
 using System.IO;
 
 namespace MsmMergeTypeLib
@@ -46,7 +45,7 @@ namespace MsmMergeTypeLib
 		{
 			using (FileStream cabinet = File.Create(fileName))
 			{
-				Run("msiinfo", "extract \"" + module + "\" MergeModule.CABinet", cabinet);
+				Tool.Run("msiinfo", "extract " + Tool.Quote(module) + " MergeModule.CABinet", cabinet);
 			}
 		}
 
@@ -61,29 +60,10 @@ namespace MsmMergeTypeLib
 			{
 				string idt = Path.Combine(Path.GetTempPath(), "MergedModule.idt");
 				File.WriteAllText(idt, "Module\tLanguage\tFeature\tDirectory\ns72\ti2\ts38\ts72\nMergedModule\tModule\n" + String.Join("\n", (string[]) merges.ToArray(typeof(string))) + "\n");
-				Run("msibuild", "\"" + database + "\" -i \"" + idt + "\"", null);
+				Tool.Run("msibuild", Tool.Quote(database) + " -i " + Tool.Quote(idt), null);
 				File.Delete(idt);
 			}
 			database = null;
-		}
-
-		private static void Run(string program, string arguments, Stream output)
-		{
-			ProcessStartInfo info = new ProcessStartInfo(program, arguments);
-			info.UseShellExecute = false;
-			info.RedirectStandardOutput = true;
-			using (Process process = Process.Start(info))
-			{
-				if (output != null)
-				{
-					process.StandardOutput.BaseStream.CopyTo(output);
-				}
-				process.WaitForExit();
-				if (process.ExitCode != 0)
-				{
-					throw new InvalidOperationException(program + " " + arguments + " failed");
-				}
-			}
 		}
 	}
 }
