@@ -1731,8 +1731,12 @@ namespace PopulateMSI
 		{
 			// A false result from the check keeps the window open.
 			e.Cancel = !CheckForUnsavedProject("The current project has not been completed, do you wish to save your work before closing?");
-			// This signals any running build to stop at its next abort check.
-			AbortEvent.Set();
+			// This signals any running build to stop at its next abort check. A cancelled close
+			// leaves it unset, so the next save is not taken for an abort.
+			if (!e.Cancel)
+			{
+				AbortEvent.Set();
+			}
 		}
 
 		/*********************************/

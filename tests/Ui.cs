@@ -68,10 +68,13 @@ namespace PopulateMSI.Tests
 		}
 
 		/// <summary>
-		/// What NewButton_Click does once the folder dialog returns the folder.
+		/// What NewButton_Click does once the folder dialog returns the folder. The About box
+		/// stays open with the licence still invalid; the window behind it is enabled so that the
+		/// buttons' own PerformClick calls go through.
 		/// </summary>
 		public static void New(PopulateMSIForm form, string folder)
 		{
+			form.Enabled = true;
 			form.Init();
 			form.businessfacade.SetProjectFilePath(folder);
 			form.InitNewPanels();

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace PopulateMSI.Tests
+{
+	public class PageTests
+	{
+		static string Header(PopulateMSIForm form)
+		{
+			return Ui.Get<Label>(form, "Header1").Text;
+		}
+
+		[Fact]
+		public void NextPassesTheDialogPagesToTheOutputPageWhichBuildsAndBackLeavesIt()
+		{
+			string app = Ui.SourceFolder();
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, app);
+
+			List<string> pages = new List<string>();
+			for (int i = 0; i < 4; i++)
+			{
+				Ui.Click(form, "NextButton_Click");
+				pages.Add(Header(form));
+			}
+
+			Assert.Equal(new string[] {"Header Page", "Support File Page", "Feature Page", "Output File Page"}, pages);
+			Assert.Equal("&Build", form.NextButton.Text);
+			string folder = Path.GetDirectoryName(app);
+			Assert.Equal(folder, form.outputfilepanel.GetOutputFilePath());
+			Assert.Equal(Path.Combine(folder, "app.xml"), form.outputfilepanel.ProjectFilePath.Text);
+			Assert.Equal(Path.Combine(folder, "app.msi"), form.outputfilepanel.GetMsiFilePath());
+			Assert.Equal(Path.Combine(folder, "app.log"), form.outputfilepanel.GetLogFilePath());
+
+			Ui.Click(form, "BackButton_Click");
+			Assert.Equal("Feature Page", Header(form));
+			Assert.Equal("&Next >", form.NextButton.Text);
+			Ui.Close(form);
+		}
+
+		[Fact]
+		public void TheHeaderPageFillsDefaultsAndRefusesAnEmptyProjectName()
+		{
+			string app = Ui.SourceFolder();
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, app);
+			Ui.Click(form, "NextButton_Click");
+
+			Assert.Equal("app", form.headerpanel.GetProjectName());
+			Assert.Matches("^{[0-9A-F]{8}(-[0-9A-F]{4}){3}-[0-9A-F]{12}}$", form.businessfacade.header.ProductCode);
+			Assert.NotEqual(form.businessfacade.header.ProductCode, form.businessfacade.header.PackageCode);
+
+			form.headerpanel.ProjName.Text = "";
+			List<string> seen = Ui.Answer(() => Ui.Click(form, "NextButton_Click"), Ui.Press("OK"));
+
+			Assert.Equal(form.headerpanel.GetErrorText(), seen[0]);
+			Assert.NotEqual("", seen[0]);
+			Assert.Equal("Header Page", Header(form));
+			Ui.Close(form);
+		}
+
+		[Fact]
+		public void TheLogShowsLinesAppendedFromTheBuildThread()
+		{
+			PopulateMSIForm form = Ui.Start();
+			string log = null;
+			ThreadPool.QueueUserWorkItem(delegate
+			{
+				form.logpanel.Append("first");
+				form.logpanel.Append("second");
+				log = form.logpanel.GetLog();
+			});
+
+			Ui.WaitFor(() => log != null, 10);
+			Assert.Equal("first" + Environment.NewLine + "second" + Environment.NewLine, log);
+			Ui.Close(form);
+		}
+	}
+}

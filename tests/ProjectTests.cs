@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace PopulateMSI.Tests
+{
+	public class ProjectTests
+	{
+		static TreeNode Node(TreeNodeCollection nodes, string text)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				if (node.Text == text)
+				{
+					return node;
+				}
+				TreeNode found = Node(node.Nodes, text);
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+
+		static List<string> Checked(TreeNodeCollection nodes, List<string> names)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				if (node.Checked)
+				{
+					names.Add(node.Text);
+				}
+				Checked(node.Nodes, names);
+			}
+			return names;
+		}
+
+		[Fact]
+		public void NewSaveAndOpenKeepTheProject()
+		{
+			string app = Ui.SourceFolder();
+			string icon = Path.Combine(Ui.TempFolder(), "app.ico");
+			string license = Path.Combine(Ui.TempFolder(), "license.rtf");
+			File.WriteAllText(icon, "ico");
+			File.WriteAllText(license, "rtf");
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, app);
+
+			TreeNode root = form.directorypanel.DirectoryTree.Nodes[0];
+			Assert.Equal("app", root.Text);
+			Assert.Equal(Path.GetDirectoryName(app), Ui.Get<Label>(form.directorypanel, "InstallSourceFolder").Text);
+			Assert.IsType<BusinessFacade.DirectoryItem>(root.Nodes[0].Tag);
+			Assert.IsType<BusinessFacade.DirectoryItem>(root.Nodes[1].Tag);
+			Assert.Equal("setup.ini", root.Nodes[2].Text);
+			Assert.Equal(7, Checked(form.directorypanel.DirectoryTree.Nodes, new List<string>()).Count);
+
+			BusinessFacade.FileItem dll = (BusinessFacade.FileItem) Node(root.Nodes, "a.dll").Tag;
+			dll.Shortcuts = new string[] {"DesktopFolder", "ProgramMenuFolder"};
+			dll.Description = "The library";
+			dll.IconFilePath = icon;
+			dll.Version = "2.1";
+			dll.AddToGacOrRegisterModule = "Yes";
+			Node(root.Nodes, "b.txt").Checked = false;
+			for (int i = 0; i < 3; i++)
+			{
+				Ui.Click(form, "NextButton_Click");
+			}
+			form.supportfilepanel.LicenseFile.Text = license;
+			form.headerpanel.ProjName.Text = "Saved";
+
+			Ui.Answer(() => form.Close(), Ui.Press("Cancel"));
+			Assert.True(form.Visible);
+
+			string xml = Path.Combine(Ui.TempFolder(), "saved.xml");
+			Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(xml, "Save"));
+			Assert.False(form.Visible);
+
+			XmlDocument saved = new XmlDocument();
+			saved.Load(xml);
+			XmlNode FILE = saved.SelectSingleNode("//FILE[NAME='a.dll']");
+			Assert.Equal("Saved", saved.SelectSingleNode("/POPULATEMSI/HEADER/NAME").InnerText);
+			Assert.Equal(2, FILE.SelectNodes("SHORTCUT").Count);
+			Assert.Equal("The library", FILE["DESCRIPTION"].InnerText);
+			Assert.Equal("app.ico", FILE["ICON"].InnerText);
+			Assert.Equal("2.1", FILE["VERSION"].InnerText);
+			Assert.Equal("Yes", FILE["REGMODULE"].InnerText);
+			Assert.Equal("3", FILE["SIZE"].InnerText);
+			Assert.Null(saved.SelectSingleNode("//FILE[NAME='b.txt']"));
+			Assert.Null(saved.SelectSingleNode("/POPULATEMSI/UI/DIALOGSEQUENCE[NAME='WelcomeDlg']"));
+
+			PopulateMSIForm opened = Ui.Start();
+			opened.Enabled = true;
+			Ui.Answer(() => Ui.Click(opened.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
+
+			root = opened.directorypanel.DirectoryTree.Nodes[0];
+			Assert.False(Node(root.Nodes, "b.txt").Checked);
+			Assert.True(Node(root.Nodes, "a.dll").Checked);
+			dll = (BusinessFacade.FileItem) Node(root.Nodes, "a.dll").Tag;
+			Assert.Equal(new string[] {"DesktopFolder", "ProgramMenuFolder"}, dll.Shortcuts);
+			Assert.Equal("The library", dll.Description);
+			Assert.Equal(icon, dll.IconFilePath);
+			Assert.Equal("2.1", dll.Version);
+			Assert.Equal("Yes", dll.AddToGacOrRegisterModule);
+			Assert.Equal("Saved", opened.headerpanel.GetProjectName());
+			Assert.Equal(license, opened.supportfilepanel.LicenseFile.Text);
+			Assert.Equal("app", opened.featurepanel.FeatureTree.Nodes[0].Text);
+			Assert.NotEmpty(((BusinessFacade.FeatureItem) opened.featurepanel.FeatureTree.Nodes[0].Tag).Components);
+			Assert.Equal(xml, new BusinessFacade().GetUserConfigItem("ProjectPath"));
+			Ui.Close(opened);
+		}
+
+		[Fact]
+		public void OpenRefusesAProjectWithoutHeader()
+		{
+			string xml = Path.Combine(Ui.TempFolder(), "bad.xml");
+			File.WriteAllText(xml, "<POPULATEMSI><INSTALL/><UI/></POPULATEMSI>");
+			PopulateMSIForm form = Ui.Start();
+			form.Enabled = true;
+
+			List<string> seen = Ui.Answer(() => Ui.Click(form.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"), Ui.Press("OK"));
+
+			Assert.StartsWith("An error has occurred loading project file", seen[1]);
+			Ui.Close(form);
+		}
+
+		[Fact]
+		public void WildcardsCheckAndUncheckTheMatchingFiles()
+		{
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, Ui.SourceFolder());
+			Ui.Get<TextBox>(form.directorypanel, "Wildcards").Text = "*.TXT";
+
+			Ui.Call(form.directorypanel, "Wildcards_KeyDown", null, new KeyEventArgs(Keys.Enter));
+			List<string> names = Checked(form.directorypanel.DirectoryTree.Nodes[0].Nodes, new List<string>());
+			names.Sort();
+			Assert.Equal(new string[] {"b.txt", "bin", "docs", "read me.txt"}, names);
+
+			Ui.Click(form.directorypanel, "UncheckNodes_Click");
+			Assert.Empty(Checked(form.directorypanel.DirectoryTree.Nodes[0].Nodes, new List<string>()));
+			Ui.Close(form);
+		}
+
+		[Fact]
+		public void ShortNamesFollowTheEightDotThreeRules()
+		{
+			string sep = Path.DirectorySeparatorChar.ToString();
+			Assert.Equal("README.TXT", Utils.GenerateShortName(sep + "app" + sep + "readme.txt"));
+			Assert.Equal("BIN", Utils.GenerateShortName(sep + "app" + sep + "bin"));
+			Assert.Equal("LONGFI~1.TEX", Utils.GenerateShortName("long file name.text"));
+			Assert.Equal("ARCHIV~1.GZ", Utils.GenerateShortName("archive.tar.gz"));
+			Assert.Equal("", Utils.GenerateShortName(""));
+		}
+
+		[Fact]
+		public void ComponentNamesAreValidAndOnePerFolder()
+		{
+			string sep = Path.DirectorySeparatorChar.ToString();
+			string name = Utils.BuildComponentNameFromPath(sep + "a" + sep + "1 bin");
+
+			Assert.Matches("^[A-Za-z_][A-Za-z0-9_.]{0,71}$", name);
+			Assert.Equal(name, Utils.BuildComponentNameFromPath(sep + "a" + sep + "1 bin"));
+			Assert.NotEqual(name, Utils.BuildComponentNameFromPath(sep + "b" + sep + "1 bin"));
+			Assert.Matches("^[A-Za-z_][A-Za-z0-9_.]{0,71}$", Utils.BuildComponentNameFromPath(sep + new string('x', 100)));
+		}
+
+		[Fact]
+		public void FindReportsWhatTheProjectDoesNotHold()
+		{
+			string sep = Path.DirectorySeparatorChar.ToString();
+			string xml = Path.Combine(Ui.TempFolder(), "project.xml");
+			File.WriteAllText(xml, "<POPULATEMSI><INSTALL><DIRECTORY><NAME>app</NAME><SHORTNAME>APP</SHORTNAME><FILE><NAME>a.txt</NAME></FILE><DIRECTORY><NAME>bin</NAME></DIRECTORY></DIRECTORY></INSTALL></POPULATEMSI>");
+			BusinessFacade businessfacade = new BusinessFacade();
+			Assert.True(businessfacade.LoadInstall(xml));
+			BusinessFacade.DirectoryItem diritem = new BusinessFacade.DirectoryItem();
+			BusinessFacade.FileItem fileitem = new BusinessFacade.FileItem();
+
+			Assert.True(businessfacade.FindDirectory(sep + "app", diritem));
+			Assert.Equal("APP", diritem.ShortName);
+			Assert.False(businessfacade.FindDirectory(sep + "app" + sep + "lib", new BusinessFacade.DirectoryItem()));
+			Assert.True(businessfacade.FindFile("", sep + "app" + sep + "a.txt", fileitem));
+			Assert.False(businessfacade.FindFile("", sep + "app" + sep + "bin" + sep + "a.txt", new BusinessFacade.FileItem()));
+			Assert.False(businessfacade.FindFile("", sep + "app" + sep + "b.txt", new BusinessFacade.FileItem()));
+		}
+	}
+}
