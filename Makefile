@@ -4,7 +4,7 @@
 OUT = src/bin/Debug/net48
 TESTOUT = tests/bin/Debug/net48
 STUBS = stubs/bin
-export PATH := $(CURDIR)/$(STUBS):$(PATH)
+export PATH := $(CURDIR)/stubs/MakeCab:$(PATH)
 
 build:
 	dotnet build tests
@@ -13,7 +13,7 @@ build:
 	cp $(STUBS)/PopulateMSIGen.exe $(STUBS)/libsetupapi.so $(TESTOUT)/
 
 test: build
-	xvfb-run -a -s "-screen 0 1024x768x24" mono $(TESTOUT)/xunit.console.exe $(TESTOUT)/PopulateMSI.Tests.dll -parallel none
+	xvfb-run -a -s "-screen 0 1024x768x24" mono $(TESTOUT)/xunit.console.exe $(TESTOUT)/PopulateMSI.Tests.dll -parallel none -noshadow
 
 start: build
 	mono $(OUT)/PopulateMSI.exe
