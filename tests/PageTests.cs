@@ -79,5 +79,46 @@ namespace PopulateMSI.Tests
 			Assert.Equal("first" + Environment.NewLine + "second" + Environment.NewLine, log);
 			Ui.Close(form);
 		}
+
+		[Fact]
+		public void OpenFillsTheCustomDialogTreeWhoseNodesShowTheirEditors()
+		{
+			string app = Ui.SourceFolder();
+			string xml = Path.Combine(Ui.TempFolder(), "dialogs.xml");
+			File.WriteAllText(xml, "<POPULATEMSI><HEADER><NAME>app</NAME></HEADER><INSTALL><DIRECTORY><LOCALPATH>" + Path.GetDirectoryName(app) + "</LOCALPATH><NAME>app</NAME></DIRECTORY></INSTALL>"
+				+ "<UI><DIALOG><NAME>Options</NAME><HEADER>Pick options</HEADER><DESCRIPTION>Choose</DESCRIPTION>"
+				+ "<CONTROL><NAME>Control1</NAME><TYPE>ComboBox</TYPE><TEXT>Colour</TEXT><LISTITEM><VALUE>R</VALUE><DISPLAY>Red</DISPLAY></LISTITEM></CONTROL></DIALOG></UI></POPULATEMSI>");
+			PopulateMSIForm form = Ui.Start();
+			form.Enabled = true;
+			Ui.Answer(() => Ui.Click(form.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
+			CustomDialogPanel panel = form.customdialogpanel;
+			TreeView tree = panel.CustomDialogTree;
+
+			TreeNode dialog = tree.Nodes[0];
+			Assert.Equal("Options", dialog.Text);
+			Assert.Equal("Colour", dialog.Nodes[0].Text);
+			Assert.Equal("Red", dialog.Nodes[0].Nodes[0].Text);
+			CustomDialogSubForms.DialogForm dialogform = Ui.Get<CustomDialogSubForms.DialogForm>(panel, "subdialogform");
+			Assert.Same(dialogform, Ui.Get<UserControl>(panel, "currentcontrolform"));
+			Assert.Equal("Pick options", dialogform.DialogHeader.Text);
+
+			tree.SelectedNode = dialog.Nodes[0];
+			CustomDialogSubForms.ControlForm controlform = Ui.Get<CustomDialogSubForms.ControlForm>(panel, "subcontrolform");
+			Assert.Same(controlform, Ui.Get<UserControl>(panel, "currentcontrolform"));
+			Assert.Equal("ComboBox", controlform.controltype.SelectedItem);
+			Assert.True(Ui.Get<Button>(panel, "AddData").Enabled);
+
+			tree.SelectedNode = dialog.Nodes[0].Nodes[0];
+			Assert.Equal("R", Ui.Get<CustomDialogSubForms.DataForm>(panel, "subdataform").Value.Text);
+
+			Ui.Click(panel, "AddDialog_Click");
+			Assert.Equal("New Dialog2", tree.Nodes[1].Text);
+			tree.SelectedNode = dialog;
+			Ui.Click(panel, "AddControl_Click");
+			Assert.Equal(2, dialog.Nodes.Count);
+			Ui.Click(panel, "RemoveItem_Click");
+			Assert.Equal(1, dialog.Nodes.Count);
+			Ui.Close(form);
+		}
 	}
 }
