@@ -71,6 +71,7 @@ namespace PopulateMSI.Tests
 				Ui.Click(form, "NextButton_Click");
 			}
 			form.supportfilepanel.LicenseFile.Text = license;
+			form.supportfilepanel.MergeModuleList.Items.Add(license + ".msm");
 			form.headerpanel.ProjName.Text = "Saved";
 
 			Ui.Answer(() => form.Close(), Ui.Press("Cancel"));
@@ -108,6 +109,7 @@ namespace PopulateMSI.Tests
 			Assert.Equal("Yes", dll.AddToGacOrRegisterModule);
 			Assert.Equal("Saved", opened.headerpanel.GetProjectName());
 			Assert.Equal(license, opened.supportfilepanel.LicenseFile.Text);
+			Assert.Equal(license + ".msm", opened.supportfilepanel.MergeModuleList.Items[0]);
 			Assert.Equal("app", opened.featurepanel.FeatureTree.Nodes[0].Text);
 			Assert.NotEmpty(((BusinessFacade.FeatureItem) opened.featurepanel.FeatureTree.Nodes[0].Tag).Components);
 			Assert.Equal(xml, new BusinessFacade().GetUserConfigItem("ProjectPath"));
