@@ -111,6 +111,9 @@ namespace PopulateMSI.Tests
 			tree.SelectedNode = dialog.Nodes[0].Nodes[0];
 			Assert.Equal("R", Ui.Get<CustomDialogSubForms.DataForm>(panel, "subdataform").Value.Text);
 
+			tree.SelectedNode = dialog.Nodes[0];
+			Ui.Click(panel, "AddData_Click");
+			Assert.Equal(2, dialog.Nodes[0].Nodes.Count);
 			Ui.Click(panel, "AddDialog_Click");
 			Assert.Equal("New Dialog2", tree.Nodes[1].Text);
 			tree.SelectedNode = dialog;
