@@ -154,8 +154,7 @@ namespace PopulateMSI
 		/// </summary>
 		public string GetUserConfigItem(string name)
 		{
-			XmlNode node = LoadUserConfig().DocumentElement[name];
-			return (node == null) ? "" : node.InnerText;
+			return Text(LoadUserConfig().DocumentElement[name]);
 		}
 
 		public void SetUserConfigItem(string name, string value)
@@ -196,8 +195,7 @@ namespace PopulateMSI
 		/// </summary>
 		public string QueryXMLNode(string xpath)
 		{
-			XmlNode node = xmldoc.SelectSingleNode(xpath);
-			return (node == null) ? "" : node.InnerText;
+			return Text(xmldoc.SelectSingleNode(xpath));
 		}
 
 		public void InitXML()
@@ -266,7 +264,12 @@ namespace PopulateMSI
 
 		private static string ChildText(XmlElement element, string tag)
 		{
-			return (element[tag] == null) ? "" : element[tag].InnerText;
+			return Text(element[tag]);
+		}
+
+		private static string Text(XmlNode node)
+		{
+			return (node == null) ? "" : node.InnerText;
 		}
 
 		public bool FindDirectory(string relativePath, DirectoryItem diritem)

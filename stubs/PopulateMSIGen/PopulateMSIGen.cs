@@ -52,7 +52,7 @@ public class PopulateMSIGen
 
 			string idt = Path.Combine(Path.GetTempPath(), "Property.idt");
 			File.WriteAllText(idt, "Property\tValue\ns72\tl0\nProperty\tProperty\n"
-				+ "ProductName\t" + HEADER["NAME"].InnerText + "\n"
+				+ "ProductName\t" + name + "\n"
 				+ "ProductVersion\t" + HEADER["VERSION"].InnerText + "\n"
 				+ "Manufacturer\t" + HEADER["MANUFACTURER"].InnerText + "\n"
 				+ "ProductCode\t" + HEADER["PRODUCTCODE"].InnerText + "\n");
