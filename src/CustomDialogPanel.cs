@@ -23,6 +23,9 @@ namespace PopulateMSI
         private CustomDialogSubForms.DialogForm subdialogform = new CustomDialogSubForms.DialogForm();
         private CustomDialogSubForms.ControlForm subcontrolform = new CustomDialogSubForms.ControlForm();
         private CustomDialogSubForms.DataForm subdataform = new CustomDialogSubForms.DataForm();
+        private BindingSource dialogitemsource = new BindingSource();
+        private BindingSource controlitemsource = new BindingSource();
+        private BindingSource dataitemsource = new BindingSource();
 
         /// <summary>
         /// Position matters: the index of a type name here is its tree image index, and AfterSelect
@@ -322,8 +325,10 @@ namespace PopulateMSI
 
         /// <summary>
         /// All three Bind methods hide whichever editor is current and clear old bindings before
-        /// binding, so an editor is never left bound to a previously selected item; with a null
-        /// item the editor stays hidden.
+        /// binding through the editor's BindingSource, whose DataSource is the selected item: a
+        /// cleared binding still writes its control's value on validation, into that source's
+        /// current item, so no edit reaches a previously selected item. With a null item the
+        /// editor stays hidden.
         /// </summary>
         private void BindCustomDialogItemControls(BusinessFacade.CustomDialogItem item)
         {
@@ -335,8 +340,9 @@ namespace PopulateMSI
 
             if (item != null)
             {
-                subdialogform.DialogHeader.DataBindings.Add("Text", item, "Header");
-                subdialogform.DialogDescription.DataBindings.Add("Text", item, "Description");
+                dialogitemsource.DataSource = item;
+                subdialogform.DialogHeader.DataBindings.Add("Text", dialogitemsource, "Header");
+                subdialogform.DialogDescription.DataBindings.Add("Text", dialogitemsource, "Description");
 
                 Show(subdialogform);
             }
@@ -354,7 +360,8 @@ namespace PopulateMSI
             {
                 // Binds SelectedItem, so a ControlType not among the controlnames entries leaves
                 // the combo box with no selection.
-                subcontrolform.controltype.DataBindings.Add("SelectedItem", item, "ControlType");
+                controlitemsource.DataSource = item;
+                subcontrolform.controltype.DataBindings.Add("SelectedItem", controlitemsource, "ControlType");
                 subcontrolform.label.Text = item.Label;
                 
                 Show(subcontrolform);
@@ -368,7 +375,8 @@ namespace PopulateMSI
 
             if (item != null)
             {
-                subdataform.Value.DataBindings.Add("Text", item, "Value");
+                dataitemsource.DataSource = item;
+                subdataform.Value.DataBindings.Add("Text", dataitemsource, "Value");
 
                 Show(subdataform);
             }

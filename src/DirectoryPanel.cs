@@ -42,6 +42,7 @@ namespace PopulateMSI
         private System.Windows.Forms.ToolTip toolTip1;
         private string ErrorText;
         private System.Windows.Forms.TextBox Description;
+        private BindingSource fileitemsource = new BindingSource();
         private System.Windows.Forms.Label label5;
         private System.Windows.Forms.Label label6;
         internal System.Windows.Forms.TextBox Wildcards;
@@ -494,8 +495,10 @@ namespace PopulateMSI
 
         #region Private Form Methods
         /// <summary>
-        /// Old bindings are cleared first so that edits to the controls are no longer written into
-        /// the previously selected file. A null fileitem leaves the controls unbound.
+        /// The controls are bound through fileitemsource, whose DataSource is the selected file, so
+        /// that edits are no longer written into the previously selected file: a cleared binding
+        /// still writes its control's value on validation, into fileitemsource's current item. A
+        /// null fileitem adds no bindings.
         /// </summary>
         private void BindControls(BusinessFacade.FileItem fileitem)
         {
@@ -505,10 +508,11 @@ namespace PopulateMSI
             AddToGacOrRegisterModule.DataBindings.Clear();
             if (fileitem != null)
             {
-                Description.DataBindings.Add("Text", fileitem, "Description");
-                IconFilePath.DataBindings.Add("Text", fileitem, "IconFilePath");
-                Version.DataBindings.Add("Text", fileitem, "Version");
-                AddToGacOrRegisterModule.DataBindings.Add("SelectedItem", fileitem, "AddToGacOrRegisterModule");
+                fileitemsource.DataSource = fileitem;
+                Description.DataBindings.Add("Text", fileitemsource, "Description");
+                IconFilePath.DataBindings.Add("Text", fileitemsource, "IconFilePath");
+                Version.DataBindings.Add("Text", fileitemsource, "Version");
+                AddToGacOrRegisterModule.DataBindings.Add("SelectedItem", fileitemsource, "AddToGacOrRegisterModule");
             }
         }
 

@@ -29,6 +29,7 @@ namespace PopulateMSI
 		private TextBox FeatureDescription;
 		private TextBox FeatureTitle;
 		private ComboBox FeatureRequired;
+		private BindingSource featureitemsource = new BindingSource();
 		private Button AddFeature;
 		private Button AddSubFeature;
 		private Button DeleteFeature;
@@ -564,7 +565,8 @@ namespace PopulateMSI
 		{
 			// First clear out Bindings
 			FeatureTitle.DataBindings.Clear();
-			// The old bindings are removed so that edits go only to the newly selected feature
+			// A cleared binding still writes its control's value on validation, into
+			// featureitemsource's current item, so edits go only to the newly selected feature
 			// item.
 			FeatureDescription.DataBindings.Clear();
 			FeatureRequired.DataBindings.Clear();
@@ -572,9 +574,10 @@ namespace PopulateMSI
 			// Now redo the Bindings
 			if(featureitem != null)
 			{
-				FeatureTitle.DataBindings.Add("Text", featureitem, "Title");
-				FeatureDescription.DataBindings.Add("Text", featureitem, "Description");
-				FeatureRequired.DataBindings.Add("SelectedItem", featureitem, "Required");
+				featureitemsource.DataSource = featureitem;
+				FeatureTitle.DataBindings.Add("Text", featureitemsource, "Title");
+				FeatureDescription.DataBindings.Add("Text", featureitemsource, "Description");
+				FeatureRequired.DataBindings.Add("SelectedItem", featureitemsource, "Required");
 				// Each assignment adds one more selected row, so after this loop every component
 				// of the feature is highlighted.
 				foreach (BusinessFacade.ComponentItem item in featureitem.Components)

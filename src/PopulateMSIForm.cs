@@ -993,7 +993,7 @@ namespace PopulateMSI
 
 			BusinessFacade.FeatureItem fi = (BusinessFacade.FeatureItem) parentnode.Tag;
 
-			AddXMLNode(FEATURE, "NAME", fi.Name);
+			AddXMLNode(FEATURE, "NAME", parentnode.Text);
 
 			AddXMLNode(FEATURE, "TITLE", fi.Title);
 
@@ -1044,7 +1044,7 @@ namespace PopulateMSI
 				FEATURECOMPONENT = AddXMLNode(parentelement, "FEATURECOMPONENT", "");
 				ElementLevel++;
 
-				AddXMLNode(FEATURECOMPONENT, "FEATURE", fi.Name);
+				AddXMLNode(FEATURECOMPONENT, "FEATURE", parentnode.Text);
 
 				AddXMLNode(FEATURECOMPONENT, "COMPONENT", ci.Name);
 

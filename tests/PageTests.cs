@@ -87,11 +87,17 @@ namespace PopulateMSI.Tests
 			string xml = Path.Combine(Ui.TempFolder(), "dialogs.xml");
 			File.WriteAllText(xml, "<POPULATEMSI><HEADER><NAME>app</NAME></HEADER><INSTALL><DIRECTORY><LOCALPATH>" + Path.GetDirectoryName(app) + "</LOCALPATH><NAME>app</NAME></DIRECTORY></INSTALL>"
 				+ "<UI><DIALOG><NAME>Options</NAME><HEADER>Pick options</HEADER><DESCRIPTION>Choose</DESCRIPTION>"
-				+ "<CONTROL><NAME>Control1</NAME><TYPE>ComboBox</TYPE><TEXT>Colour</TEXT><LISTITEM><VALUE>R</VALUE><DISPLAY>Red</DISPLAY></LISTITEM></CONTROL></DIALOG></UI></POPULATEMSI>");
+				+ "<CONTROL><NAME>Control1</NAME><TYPE>ComboBox</TYPE><TEXT>Colour</TEXT><LISTITEM><VALUE>R</VALUE><DISPLAY>Red</DISPLAY></LISTITEM></CONTROL></DIALOG><DIALOG><NAME>More</NAME></DIALOG></UI></POPULATEMSI>");
 			PopulateMSIForm form = Ui.Start();
 			form.Enabled = true;
 			Ui.Answer(() => Ui.Click(form.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
 			CustomDialogPanel panel = form.customdialogpanel;
+			form.dialogsequencepanel.CustomDialogs.Checked = true;
+			for (int i = 0; i < 4; i++)
+			{
+				Ui.Click(form, "NextButton_Click");
+			}
+			Assert.Equal("Custom Dialog Page", Header(form));
 			TreeView tree = panel.CustomDialogTree;
 
 			TreeNode dialog = tree.Nodes[0];
@@ -102,6 +108,11 @@ namespace PopulateMSI.Tests
 			Assert.Same(dialogform, Ui.Get<UserControl>(panel, "currentcontrolform"));
 			Assert.Equal("Pick options", dialogform.DialogHeader.Text);
 
+			tree.SelectedNode = tree.Nodes[1];
+			Ui.Edit(dialogform.DialogHeader, "More options", tree);
+			tree.SelectedNode = dialog;
+			Assert.Equal("Pick options", dialogform.DialogHeader.Text);
+			Assert.Equal("More options", ((BusinessFacade.CustomDialogItem) tree.Nodes[1].Tag).Header);
 			tree.SelectedNode = dialog.Nodes[0];
 			CustomDialogSubForms.ControlForm controlform = Ui.Get<CustomDialogSubForms.ControlForm>(panel, "subcontrolform");
 			Assert.Same(controlform, Ui.Get<UserControl>(panel, "currentcontrolform"));
@@ -115,7 +126,7 @@ namespace PopulateMSI.Tests
 			Ui.Click(panel, "AddData_Click");
 			Assert.Equal(2, dialog.Nodes[0].Nodes.Count);
 			Ui.Click(panel, "AddDialog_Click");
-			Assert.Equal("New Dialog2", tree.Nodes[1].Text);
+			Assert.Equal("New Dialog3", tree.Nodes[2].Text);
 			tree.SelectedNode = dialog;
 			Ui.Click(panel, "AddControl_Click");
 			Assert.Equal(2, dialog.Nodes.Count);

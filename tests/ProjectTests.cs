@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
@@ -113,6 +114,145 @@ namespace PopulateMSI.Tests
 			Assert.Equal("app", opened.featurepanel.FeatureTree.Nodes[0].Text);
 			Assert.NotEmpty(((BusinessFacade.FeatureItem) opened.featurepanel.FeatureTree.Nodes[0].Tag).Components);
 			Assert.Equal(xml, new BusinessFacade().GetUserConfigItem("ProjectPath"));
+			Ui.Close(opened);
+		}
+
+		/// <summary>
+		/// Closes the window, saving the project to xml when asked, and reads it back.
+		/// </summary>
+		static XmlDocument Save(PopulateMSIForm form, string xml)
+		{
+			Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(xml, "Save"));
+			XmlDocument saved = new XmlDocument();
+			saved.Load(xml);
+			return saved;
+		}
+
+		/// <summary>
+		/// Selects the file's node and edits its Description, Version, icon and register choice
+		/// through the Directory page's controls.
+		/// </summary>
+		static void EditFile(DirectoryPanel panel, TreeNode node, string[] values)
+		{
+			panel.DirectoryTree.SelectedNode = node;
+			Ui.Edit(Ui.Get<TextBox>(panel, "Description"), values[0], panel.DirectoryTree);
+			Ui.Edit(Ui.Get<TextBox>(panel, "Version"), values[1], panel.DirectoryTree);
+			Ui.Answer(() => Ui.Click(panel, "BrowseForIconFile_Click"), Ui.Type(values[2], "Open"));
+			Ui.Edit(Ui.Get<ComboBox>(panel, "AddToGacOrRegisterModule"), values[3], panel.DirectoryTree);
+		}
+
+		[Fact]
+		public void EachFileKeepsTheAttributesEditedWhileItWasSelected()
+		{
+			string[] dll = {"The library", "2.1", Path.Combine(Ui.TempFolder(), "dll.ico"), "Yes"};
+			string[] ini = {"Settings", "1.0", Path.Combine(Ui.TempFolder(), "ini.ico"), "No"};
+			File.WriteAllText(dll[2], "ico");
+			File.WriteAllText(ini[2], "ico");
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, Ui.SourceFolder());
+			TreeNodeCollection nodes = form.directorypanel.DirectoryTree.Nodes;
+
+			EditFile(form.directorypanel, Node(nodes, "a.dll"), dll);
+			EditFile(form.directorypanel, Node(nodes, "setup.ini"), ini);
+
+			foreach (string[] file in new string[][] {dll, ini})
+			{
+				BusinessFacade.FileItem item = (BusinessFacade.FileItem) Node(nodes, file == dll ? "a.dll" : "setup.ini").Tag;
+				Assert.Equal(file, new string[] {item.Description, item.Version, item.IconFilePath, item.AddToGacOrRegisterModule});
+			}
+			XmlDocument saved = Save(form, Path.Combine(Ui.TempFolder(), "saved.xml"));
+			XmlNode FILE = saved.SelectSingleNode("//FILE[NAME='a.dll']");
+			Assert.Equal(new string[] {"The library", "2.1", "dll.ico", "Yes"}, new string[] {FILE["DESCRIPTION"].InnerText, FILE["VERSION"].InnerText, FILE["ICON"].InnerText, FILE["REGMODULE"].InnerText});
+			FILE = saved.SelectSingleNode("//FILE[NAME='setup.ini']");
+			Assert.Equal(new string[] {"Settings", "1.0", "ini.ico"}, new string[] {FILE["DESCRIPTION"].InnerText, FILE["VERSION"].InnerText, FILE["ICON"].InnerText});
+			Assert.Null(FILE["REGMODULE"]);
+		}
+
+		static PopulateMSIForm NewProjectOnFeaturePage()
+		{
+			PopulateMSIForm form = Ui.Start();
+			Ui.New(form, Ui.SourceFolder());
+			for (int i = 0; i < 3; i++)
+			{
+				Ui.Click(form, "NextButton_Click");
+			}
+			return form;
+		}
+
+		[Fact]
+		public void EachFeatureKeepsTheAttributesEditedWhileItWasSelected()
+		{
+			PopulateMSIForm form = NewProjectOnFeaturePage();
+			FeaturePanel panel = form.featurepanel;
+			TreeView tree = panel.FeatureTree;
+			TextBox title = Ui.Get<TextBox>(panel, "FeatureTitle");
+
+			Ui.Click(panel, "AddSubFeature_Click");
+			tree.SelectedNode.EndEdit(true);
+			Ui.Edit(title, "Documents", tree);
+			Ui.Edit(Ui.Get<TextBox>(panel, "FeatureDescription"), "The manuals", tree);
+			ComboBox required = Ui.Get<ComboBox>(panel, "FeatureRequired");
+			Ui.Edit(required, "Yes", tree);
+			tree.SelectedNode = tree.Nodes[0];
+			Ui.Edit(title, "Everything", tree);
+			Ui.Edit(required, "No", tree);
+
+			XmlNode FEATURE = Save(form, Path.Combine(Ui.TempFolder(), "saved.xml")).SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE");
+			Assert.Equal(new string[] {"Everything", "app Description", "No"}, new string[] {FEATURE["TITLE"].InnerText, FEATURE["DESCRIPTION"].InnerText, FEATURE["MINIMUMINSTALL"].InnerText});
+			FEATURE = FEATURE["FEATURE"];
+			Assert.Equal(new string[] {"Documents", "The manuals", "Yes"}, new string[] {FEATURE["TITLE"].InnerText, FEATURE["DESCRIPTION"].InnerText, FEATURE["MINIMUMINSTALL"].InnerText});
+		}
+
+		/// <summary>
+		/// Types the label into the box that the node's label edit opens and ends the edit as
+		/// the Enter key does.
+		/// </summary>
+		static void Rename(TreeNode node, string label)
+		{
+			Ui.Find<TextBox>(node.TreeView, box => box.Visible).Text = label;
+			node.EndEdit(false);
+		}
+
+		static void SelectComponent(ListBox components, string name)
+		{
+			components.ClearSelected();
+			components.SetSelected(components.FindString(name), true);
+		}
+
+		[Fact]
+		public void AFeatureIsSavedAndOpenedUnderTheNameItsLabelShows()
+		{
+			PopulateMSIForm form = NewProjectOnFeaturePage();
+			TreeView tree = form.featurepanel.FeatureTree;
+			TreeNode root = tree.Nodes[0];
+
+			Ui.Click(form.featurepanel, "AddSubFeature_Click");
+			Rename(root.Nodes[0], "Docs");
+			SelectComponent(form.featurepanel.FeatureComponents, "docs.");
+			Ui.Click(form.featurepanel, "AddFeature_Click");
+			tree.SelectedNode.EndEdit(true);
+			SelectComponent(form.featurepanel.FeatureComponents, "bin.");
+			tree.SelectedNode = root;
+			root.BeginEdit();
+			Rename(root, "Everything");
+
+			string xml = Path.Combine(Ui.TempFolder(), "saved.xml");
+			XmlDocument saved = Save(form, xml);
+			Assert.Equal("Everything", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[1]/NAME").InnerText);
+			Assert.Equal("Docs", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[1]/FEATURE/NAME").InnerText);
+			Assert.Equal("New Feature", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[2]/NAME").InnerText);
+			Assert.StartsWith("docs.", saved.SelectSingleNode("//FEATURECOMPONENT[FEATURE='Docs']/COMPONENT").InnerText);
+			Assert.StartsWith("bin.", saved.SelectSingleNode("//FEATURECOMPONENT[FEATURE='New Feature']/COMPONENT").InnerText);
+
+			PopulateMSIForm opened = Ui.Start();
+			opened.Enabled = true;
+			Ui.Answer(() => Ui.Click(opened.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
+			tree = opened.featurepanel.FeatureTree;
+			Assert.Equal(new string[] {"Everything", "Docs", "New Feature"}, new string[] {tree.Nodes[0].Text, tree.Nodes[0].Nodes[0].Text, tree.Nodes[1].Text});
+			tree.SelectedNode = tree.Nodes[0].Nodes[0];
+			Assert.StartsWith("docs.", opened.featurepanel.FeatureComponents.SelectedItems.Cast<object>().Single().ToString());
+			tree.SelectedNode = tree.Nodes[1];
+			Assert.StartsWith("bin.", opened.featurepanel.FeatureComponents.SelectedItems.Cast<object>().Single().ToString());
 			Ui.Close(opened);
 		}
 

@@ -167,6 +167,18 @@ namespace PopulateMSI.Tests
 			};
 		}
 
+		/// <summary>
+		/// Types text into a box of a page as the user does: clicks into it, types and leaves it
+		/// for the control next, which validates the box.
+		/// </summary>
+		public static void Edit(Control box, string text, Control next)
+		{
+			box.Focus();
+			box.Text = text;
+			next.Focus();
+			Application.DoEvents();
+		}
+
 		public static T Find<T>(Control parent, Func<T, bool> match) where T : Control
 		{
 			foreach (Control c in parent.Controls)
