@@ -113,6 +113,7 @@ namespace PopulateMSI.Tests
 			tree.SelectedNode = dialog;
 			Assert.Equal("Pick options", dialogform.DialogHeader.Text);
 			Assert.Equal("More options", ((BusinessFacade.CustomDialogItem) tree.Nodes[1].Tag).Header);
+
 			tree.SelectedNode = dialog.Nodes[0];
 			CustomDialogSubForms.ControlForm controlform = Ui.Get<CustomDialogSubForms.ControlForm>(panel, "subcontrolform");
 			Assert.Same(controlform, Ui.Get<UserControl>(panel, "currentcontrolform"));
