@@ -352,8 +352,8 @@ namespace PopulateMSI
         {
             currentcontrolform.Hide();
             subcontrolform.controltype.DataBindings.Clear();
-            // The label text is copied in, not bound, so edits in the box do not reach item.Label
-            // by this path.
+            // The label text is copied in, not bound; BeforeSelect copies edits in the box back to
+            // item.Label.
             subcontrolform.label.Text = "";
             
             if (item != null)
@@ -534,9 +534,11 @@ namespace PopulateMSI
 
         private void AddNewDialogControlItem()
         {
+            // The button starts enabled and stays so when the last node is removed, so it can be
+            // clicked with no node selected; nothing is added then.
+            if (CustomDialogTree.SelectedNode == null)
+                return;
             BusinessFacade.CustomDialogControlItem item = new BusinessFacade.CustomDialogControlItem();
-            // Needs a selected node; the button is only enabled while a dialog node is selected,
-            // but before any selection SelectedNode is null and this throws.
             item.Name = "New Control" + (CustomDialogTree.SelectedNode.Nodes.Count + 1);
             item.ControlType = "Text";
             item.Label = "Enter control text here";
@@ -557,13 +559,18 @@ namespace PopulateMSI
 
         private void AddNewDialogControlDataItem()
         {
+            // As in AddNewDialogControlItem, the button can be clicked with no node selected.
+            if (CustomDialogTree.SelectedNode == null)
+                return;
             BusinessFacade.CustomDialogControlDataItem item = new BusinessFacade.CustomDialogControlDataItem();
-            item.Value = "Display";
+            item.Value = "Value";
+            item.Display = "Display";
 
             TreeNode treenode = new TreeNode();
             treenode.ImageIndex = (int)CustomDialogTreeImages.TextImage;
             treenode.SelectedImageIndex = (int)CustomDialogTreeImages.TextImage;
-            treenode.Text = "Value";
+            // As when loading, a list item's node shows its Display text.
+            treenode.Text = item.Display;
             treenode.Tag = item;
             CustomDialogTree.SelectedNode.Expand();
             CustomDialogTree.SelectedNode.Nodes.Add(treenode);
@@ -695,21 +702,30 @@ namespace PopulateMSI
 
         private void CustomDialogTree_AfterLabelEdit(object sender, System.Windows.Forms.NodeLabelEditEventArgs e)
         {
-            // Tags only ever hold BusinessFacade items, never a ControlForm, so with the code
-            // shown this branch does not run.
-            if (e.Node.Tag is CustomDialogSubForms.ControlForm)
+            // The new label is what each item's node shows: a dialog's Name, a control's Label
+            // (also shown in the editor) or a list item's Display. It is null when the edit is
+            // cancelled or left unchanged.
+            if (e.Label == null)
+                return;
+            if (e.Node.Tag is BusinessFacade.CustomDialogItem)
+                ((BusinessFacade.CustomDialogItem)e.Node.Tag).Name = e.Label;
+            if (e.Node.Tag is BusinessFacade.CustomDialogControlItem)
             {
-                subcontrolform.label.Text = CustomDialogTree.SelectedNode.Text;
+                ((BusinessFacade.CustomDialogControlItem)e.Node.Tag).Label = e.Label;
+                subcontrolform.label.Text = e.Label;
             }
+            if (e.Node.Tag is BusinessFacade.CustomDialogControlDataItem)
+                ((BusinessFacade.CustomDialogControlDataItem)e.Node.Tag).Display = e.Label;
         }
 
         private void CustomDialogTree_BeforeSelect(object sender, System.Windows.Forms.TreeViewCancelEventArgs e)
         {
-            // As in AfterLabelEdit, this type test does not match any Tag set in this class.
-            if (e.Node.Tag is CustomDialogSubForms.ControlForm)
+            // SelectedNode is still the node being left; a control keeps the label typed in the
+            // editor.
+            if (CustomDialogTree.SelectedNode != null && CustomDialogTree.SelectedNode.Tag is BusinessFacade.CustomDialogControlItem)
             {
-                if (CustomDialogTree.SelectedNode != null)
-                    CustomDialogTree.SelectedNode.Text = subcontrolform.label.Text;
+                CustomDialogTree.SelectedNode.Text = subcontrolform.label.Text;
+                ((BusinessFacade.CustomDialogControlItem)CustomDialogTree.SelectedNode.Tag).Label = subcontrolform.label.Text;
             }
         }
 

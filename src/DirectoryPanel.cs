@@ -678,12 +678,13 @@ namespace PopulateMSI
             {
                 childnode.Checked = e.Node.Checked;
             }
-            // The handler is detached while the parent is checked. Otherwise the parent's
-            // AfterCheck would push the check down to all of its other children.
+            // The handler is detached while the unchecked folders above are checked. Otherwise each
+            // folder's AfterCheck would push the check down to all of its other children.
             if (e.Node.Checked && e.Node.Parent != null && !e.Node.Parent.Checked)
             {
                 DirectoryTree.AfterCheck -= new TreeViewEventHandler(DirectoryTree_AfterCheck);
-                e.Node.Parent.Checked = true;
+                for (TreeNode parent = e.Node.Parent; parent != null && !parent.Checked; parent = parent.Parent)
+                    parent.Checked = true;
                 DirectoryTree.AfterCheck += new TreeViewEventHandler(DirectoryTree_AfterCheck);
             }
         }
@@ -765,10 +766,11 @@ namespace PopulateMSI
         }
 
         /// <summary>
-        /// Sets every node under treenode from scratch. Each file name is tested against the
-        /// wildcards as regular expressions, and the first match sets it to check. A file matching
-        /// none ends unchecked. A folder is checked when anything beneath it is checked. Returns
-        /// whether any direct child ended checked.
+        /// Sets the nodes under treenode. Each file name is tested against the wildcards as
+        /// regular expressions, and the first match sets it to check. Checking starts from scratch,
+        /// so a file matching none ends unchecked; unchecking leaves it as it was. A folder is
+        /// checked when anything beneath it is checked. Returns whether any direct child ended
+        /// checked.
         /// </summary>
         private bool FilterCheckNode(TreeNode treenode, bool check, string[] wildcards)
         {
@@ -779,7 +781,8 @@ namespace PopulateMSI
             string filename;
             foreach (TreeNode node in treenode.Nodes)
             {
-                node.Checked = false;
+                if (check)
+                    node.Checked = false;
                 if (node.Tag is BusinessFacade.DirectoryItem)
                     node.Checked = FilterCheckNode(node, check, wildcards);
                 if (node.Tag is BusinessFacade.FileItem)

@@ -328,9 +328,10 @@ namespace PopulateMSI
 			// Validate that all Components Have a Feature
 			ArrayList associatedcomponentlist = new ArrayList();
 			ErrorText = "";
-			// This assumes the tree has at least one node. Components are compared by Name against
-			// the lists stored in the node Tags, including all subfeatures.
-			GetAssociatedComponentList(FeatureTree.Nodes[0], associatedcomponentlist);
+			// Components are compared by Name against the lists stored in the node Tags of every
+			// top-level feature, including all subfeatures.
+			foreach(TreeNode node in FeatureTree.Nodes)
+				GetAssociatedComponentList(node, associatedcomponentlist);
 			foreach(BusinessFacade.ComponentItem componentitem in FeatureComponents.Items)
 			{
 				if(associatedcomponentlist.IndexOf(componentitem.Name) == -1)
@@ -449,10 +450,10 @@ namespace PopulateMSI
 			{
 				nodeindex = String.Format("[{0}]", (i+1));
 				component = populatemsiform.businessfacade.QueryXMLNode(xpath + nodeindex + "/COMPONENT");
-				// FindString returns the first item whose text starts with the given string,
-				// ignoring case, or -1 if none does. Names that are not found are dropped without
+				// FindStringExact returns the first item whose whole text is the given string,
+				// ignoring case, or -1 if none is. Names that are not found are dropped without
 				// notice.
-				if((index = FeatureComponents.FindString(component))!= -1)
+				if((index = FeatureComponents.FindStringExact(component))!= -1)
 				{
 					featureitem.Components.Add((BusinessFacade.ComponentItem)FeatureComponents.Items[index]);
 				}
@@ -659,8 +660,13 @@ namespace PopulateMSI
 			FeatureTree.SelectedNode.Remove();
 		}
 
+		/// <summary>
+		/// Stores the selection in the selected feature as leaving its node does, so Next and a
+		/// save see it without another node being selected.
+		/// </summary>
 		private void FeatureComponents_Leave(object sender, EventArgs e)
 		{
+			FeatureTree_BeforeSelect(sender, null);
 		}
 
 		/// <summary>

@@ -485,8 +485,6 @@ namespace PopulateMSI
 
 			try
 			{
-				logpanel.SetText("");
-				// The log is cleared so each save or build starts fresh.
 				logpanel.Append("Saving install project file");
 				businessfacade.InitXML();
 
@@ -578,6 +576,8 @@ namespace PopulateMSI
 				using (Process MyApp = Process.Start(psiMyStartInfo))
 				{
 					MyApp.WaitForExit();
+					if (MyApp.ExitCode != 0)
+						throw new Exception("PopulateMSIGen.exe failed with exit code " + MyApp.ExitCode);
 					MyApp.Close();
 				}
 				
@@ -617,8 +617,12 @@ namespace PopulateMSI
 
 			try
 			{
-				Process MyApp = Process.Start(psiMyStartInfo);
-				MyApp.WaitForExit();
+				using (Process MyApp = Process.Start(psiMyStartInfo))
+				{
+					MyApp.WaitForExit();
+					if (MyApp.ExitCode != 0)
+						throw new Exception("MakeCab.exe failed with exit code " + MyApp.ExitCode);
+				}
 				return true;
 			}
 			catch (Exception e)
@@ -793,6 +797,8 @@ namespace PopulateMSI
 		/// </summary>
 		private void CreateInstallerFile(object o)
 		{
+			// The log is cleared so each build starts fresh.
+			logpanel.SetText("");
 			logpanel.Append("Product: " + headerpanel.GetProjectName());
 			logpanel.Append("Version: " + headerpanel.GetProjectVersion());
 			logpanel.Append("Manufacturer: " + headerpanel.GetManufacturer());
@@ -823,6 +829,11 @@ namespace PopulateMSI
 				SaveLogfile();
 
 				projectCompleted = true;
+			}
+			else
+			{
+				// A failed step leaves Back enabled, so the user can correct the inputs.
+				BackButton.Enabled = true;
 			}
 			
 			// Cleanup runs whether or not the build succeeded.
@@ -1152,7 +1163,12 @@ namespace PopulateMSI
 				{
 					AddXMLNode(FILE, "SHORTCUT", s);
 				}
+			}
 
+			// The file's shortcut component and feature are added once; a later save finds the
+			// component that an earlier one added.
+			if (fi.Shortcuts.Length > 0 && featurepanel.FeatureComponents.FindStringExact(fi.Name) == -1)
+			{
 				BusinessFacade.ComponentItem newci = new BusinessFacade.ComponentItem();
 				newci.Name = fi.Name;
 				newci.Directory = Utils.BuildComponentNameFromPath(ParentPath);
@@ -1187,7 +1203,8 @@ namespace PopulateMSI
 			{
 				// The full path feeds the ICON support-file entries, while the file element keeps
 				// only the name: "C:\ico\app.ico" gives "app.ico".
-				supportfilepanel.IconFiles.Items.Add(fi.IconFilePath);
+				if (!supportfilepanel.IconFiles.Items.Contains(fi.IconFilePath))
+					supportfilepanel.IconFiles.Items.Add(fi.IconFilePath);
 				int LastSlash = fi.IconFilePath.LastIndexOf(Path.DirectorySeparatorChar);
 				AddXMLNode(FILE, "ICON", fi.IconFilePath.Substring(LastSlash + 1));
 			}
@@ -1577,8 +1594,8 @@ namespace PopulateMSI
 
 					int LastSlash;
 
-					// No returns true without saving. Cancel here or in the save dialog returns
-					// false.
+					// No returns true without saving. Cancel here or in the save dialog, or a save
+					// that fails or may not overwrite, returns false.
 					if (result == DialogResult.Yes)
 					{
 						saveFileDialog = new SaveFileDialog();
@@ -1597,7 +1614,10 @@ namespace PopulateMSI
 
 							// PartialSave drops WelcomeDlg from the saved dialog sequence.
 							PartialSave = true;
-							CreateAndSaveXmlFile();
+							if (!CreateAndSaveXmlFile())
+							{
+								return false;
+							}
 						}
 						else
 						{

@@ -311,6 +311,7 @@ namespace PopulateMSI
 			LaunchExeShortName.Text = "";
 			LaunchExeParameters.Text = "";
 			MergeModuleList.Items.Clear();
+			IconFiles.Items.Clear();
 		}
 
 
@@ -455,8 +456,9 @@ namespace PopulateMSI
 			if (szFileName.Length > 0)
 			{
 				// The chosen file becomes the starting location for the next dialog of this kind.
-				// The short name is left as it is, so a name loaded for a different file is kept.
+				// Its short name is cleared, so validation generates it for the new file.
 				RegistryFile.Text = szFileName;
+				RegistryFileShortName.Text = "";
 				((PopulateMSIForm)Parent).businessfacade.SetUserConfigItem("RegistryFilePath", szFileName);
 			}
 		}
@@ -467,6 +469,7 @@ namespace PopulateMSI
 			if (szFileName.Length > 0)
 			{
 				LicenseFile.Text = szFileName;
+				LicenseFileShortName.Text = "";
 				((PopulateMSIForm)Parent).businessfacade.SetUserConfigItem("LicenseFilePath", szFileName);
 			}
 		}
@@ -477,6 +480,7 @@ namespace PopulateMSI
 			if (szFileName.Length > 0)
 			{
 				LaunchExe.Text = szFileName;
+				LaunchExeShortName.Text = "";
 				((PopulateMSIForm)Parent).businessfacade.SetUserConfigItem("LaunchExePath", szFileName);
 			}
 		}

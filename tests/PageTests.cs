@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 
 namespace PopulateMSI.Tests
@@ -81,24 +82,29 @@ namespace PopulateMSI.Tests
 		}
 
 		[Fact]
-		public void OpenFillsTheCustomDialogTreeWhoseNodesShowTheirEditors()
+		public void OpenFillsTheCustomDialogTreeWhoseEditsAndLabelsAreSaved()
 		{
 			string app = Ui.SourceFolder();
 			string xml = Path.Combine(Ui.TempFolder(), "dialogs.xml");
 			File.WriteAllText(xml, "<POPULATEMSI><HEADER><NAME>app</NAME></HEADER><INSTALL><DIRECTORY><LOCALPATH>" + Path.GetDirectoryName(app) + "</LOCALPATH><NAME>app</NAME></DIRECTORY></INSTALL>"
-				+ "<UI><DIALOG><NAME>Options</NAME><HEADER>Pick options</HEADER><DESCRIPTION>Choose</DESCRIPTION>"
+				+ "<UI><DIALOGSEQUENCE><NAME>LicenseAgreementDlg</NAME></DIALOGSEQUENCE><DIALOG><NAME>Options</NAME><HEADER>Pick options</HEADER><DESCRIPTION>Choose</DESCRIPTION>"
 				+ "<CONTROL><NAME>Control1</NAME><TYPE>ComboBox</TYPE><TEXT>Colour</TEXT><LISTITEM><VALUE>R</VALUE><DISPLAY>Red</DISPLAY></LISTITEM></CONTROL></DIALOG><DIALOG><NAME>More</NAME></DIALOG></UI></POPULATEMSI>");
 			PopulateMSIForm form = Ui.Start();
 			form.Enabled = true;
-			Ui.Answer(() => Ui.Click(form.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
 			CustomDialogPanel panel = form.customdialogpanel;
+			TreeView tree = panel.CustomDialogTree;
+			Ui.Click(panel, "AddControl_Click");
+			Ui.Click(panel, "AddData_Click");
+			Assert.Empty(tree.Nodes);
+
+			Ui.Answer(() => Ui.Click(form.directorypanel, "OpenButton_Click"), Ui.Type(xml, "Open"));
+			Assert.True(form.dialogsequencepanel.LicenseAgreementDialog.Checked);
 			form.dialogsequencepanel.CustomDialogs.Checked = true;
 			for (int i = 0; i < 4; i++)
 			{
 				Ui.Click(form, "NextButton_Click");
 			}
 			Assert.Equal("Custom Dialog Page", Header(form));
-			TreeView tree = panel.CustomDialogTree;
 
 			TreeNode dialog = tree.Nodes[0];
 			Assert.Equal("Options", dialog.Text);
@@ -126,14 +132,26 @@ namespace PopulateMSI.Tests
 			tree.SelectedNode = dialog.Nodes[0];
 			Ui.Click(panel, "AddData_Click");
 			Assert.Equal(2, dialog.Nodes[0].Nodes.Count);
+			Ui.Rename(dialog.Nodes[0].Nodes[1], "Green");
 			Ui.Click(panel, "AddDialog_Click");
 			Assert.Equal("New Dialog3", tree.Nodes[2].Text);
+			Ui.Rename(tree.Nodes[2], "Extras");
 			tree.SelectedNode = dialog;
 			Ui.Click(panel, "AddControl_Click");
 			Assert.Equal(2, dialog.Nodes.Count);
+			Ui.Rename(dialog.Nodes[1], "Size");
+			Assert.Equal("Size", controlform.label.Text);
+			Ui.Edit(controlform.label, "Width", tree);
+			tree.SelectedNode = tree.Nodes[1];
+			Assert.Equal("Width", dialog.Nodes[1].Text);
 			Ui.Click(panel, "RemoveItem_Click");
-			Assert.Equal(1, dialog.Nodes.Count);
-			Ui.Close(form);
+			Assert.Equal(2, tree.Nodes.Count);
+
+			XmlNode UI = Ui.Save(form, Path.Combine(Ui.TempFolder(), "saved.xml")).SelectSingleNode("/POPULATEMSI/UI");
+			Assert.Equal("Extras", UI.SelectSingleNode("DIALOG[2]/NAME").InnerText);
+			Assert.Equal("Width", UI.SelectSingleNode("DIALOG[1]/CONTROL[2]/TEXT").InnerText);
+			XmlNode LISTITEM = UI.SelectSingleNode("DIALOG[1]/CONTROL[1]/LISTITEM[2]");
+			Assert.Equal(new string[] {"Value", "Green"}, new string[] {LISTITEM["VALUE"].InnerText, LISTITEM["DISPLAY"].InnerText});
 		}
 	}
 }

@@ -77,6 +77,12 @@ namespace PopulateMSI.Tests
 
 			Ui.Answer(() => form.Close(), Ui.Press("Cancel"));
 			Assert.True(form.Visible);
+			string earlier = Path.Combine(Ui.TempFolder(), "earlier.xml");
+			File.WriteAllText(earlier, "earlier project");
+			List<string> seen = Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(earlier, "Save"), Ui.Press("OK"), Ui.Press("No"));
+			Assert.StartsWith("A project with the same name exists at", seen[3]);
+			Assert.True(form.Visible);
+			Assert.Equal("earlier project", File.ReadAllText(earlier));
 
 			string xml = Path.Combine(Ui.TempFolder(), "saved.xml");
 			Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(xml, "Save"));
@@ -94,6 +100,9 @@ namespace PopulateMSI.Tests
 			Assert.Equal("3", FILE["SIZE"].InnerText);
 			Assert.Null(saved.SelectSingleNode("//FILE[NAME='b.txt']"));
 			Assert.Null(saved.SelectSingleNode("/POPULATEMSI/UI/DIALOGSEQUENCE[NAME='WelcomeDlg']"));
+			Assert.Single(saved.SelectNodes("//COMPONENT[SHORTCUTFEATURE='Yes']"));
+			Assert.Single(saved.SelectNodes("//FEATURE[SHORTCUTFEATURE='Yes']"));
+			Assert.Single(saved.SelectNodes("/POPULATEMSI/SUPPORTFILES/ICON"));
 
 			PopulateMSIForm opened = Ui.Start();
 			opened.Enabled = true;
@@ -115,17 +124,6 @@ namespace PopulateMSI.Tests
 			Assert.NotEmpty(((BusinessFacade.FeatureItem) opened.featurepanel.FeatureTree.Nodes[0].Tag).Components);
 			Assert.Equal(xml, new BusinessFacade().GetUserConfigItem("ProjectPath"));
 			Ui.Close(opened);
-		}
-
-		/// <summary>
-		/// Closes the window, saving the project to xml when asked, and reads it back.
-		/// </summary>
-		static XmlDocument Save(PopulateMSIForm form, string xml)
-		{
-			Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(xml, "Save"));
-			XmlDocument saved = new XmlDocument();
-			saved.Load(xml);
-			return saved;
 		}
 
 		/// <summary>
@@ -160,7 +158,7 @@ namespace PopulateMSI.Tests
 				BusinessFacade.FileItem item = (BusinessFacade.FileItem) Node(nodes, file == dll ? "a.dll" : "setup.ini").Tag;
 				Assert.Equal(file, new string[] {item.Description, item.Version, item.IconFilePath, item.AddToGacOrRegisterModule});
 			}
-			XmlDocument saved = Save(form, Path.Combine(Ui.TempFolder(), "saved.xml"));
+			XmlDocument saved = Ui.Save(form, Path.Combine(Ui.TempFolder(), "saved.xml"));
 			XmlNode FILE = saved.SelectSingleNode("//FILE[NAME='a.dll']");
 			Assert.Equal(new string[] {"The library", "2.1", "dll.ico", "Yes"}, new string[] {FILE["DESCRIPTION"].InnerText, FILE["VERSION"].InnerText, FILE["ICON"].InnerText, FILE["REGMODULE"].InnerText});
 			FILE = saved.SelectSingleNode("//FILE[NAME='setup.ini']");
@@ -197,20 +195,10 @@ namespace PopulateMSI.Tests
 			Ui.Edit(title, "Everything", tree);
 			Ui.Edit(required, "No", tree);
 
-			XmlNode FEATURE = Save(form, Path.Combine(Ui.TempFolder(), "saved.xml")).SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE");
+			XmlNode FEATURE = Ui.Save(form, Path.Combine(Ui.TempFolder(), "saved.xml")).SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE");
 			Assert.Equal(new string[] {"Everything", "app Description", "No"}, new string[] {FEATURE["TITLE"].InnerText, FEATURE["DESCRIPTION"].InnerText, FEATURE["MINIMUMINSTALL"].InnerText});
 			FEATURE = FEATURE["FEATURE"];
 			Assert.Equal(new string[] {"Documents", "The manuals", "Yes"}, new string[] {FEATURE["TITLE"].InnerText, FEATURE["DESCRIPTION"].InnerText, FEATURE["MINIMUMINSTALL"].InnerText});
-		}
-
-		/// <summary>
-		/// Types the label into the box that the node's label edit opens and ends the edit as
-		/// the Enter key does.
-		/// </summary>
-		static void Rename(TreeNode node, string label)
-		{
-			Ui.Find<TextBox>(node.TreeView, box => box.Visible).Text = label;
-			node.EndEdit(false);
 		}
 
 		static void SelectComponent(ListBox components, string name)
@@ -227,17 +215,17 @@ namespace PopulateMSI.Tests
 			TreeNode root = tree.Nodes[0];
 
 			Ui.Click(form.featurepanel, "AddSubFeature_Click");
-			Rename(root.Nodes[0], "Docs");
+			Ui.Rename(root.Nodes[0], "Docs");
 			SelectComponent(form.featurepanel.FeatureComponents, "docs.");
 			Ui.Click(form.featurepanel, "AddFeature_Click");
 			tree.SelectedNode.EndEdit(true);
 			SelectComponent(form.featurepanel.FeatureComponents, "bin.");
 			tree.SelectedNode = root;
 			root.BeginEdit();
-			Rename(root, "Everything");
+			Ui.Rename(root, "Everything");
 
 			string xml = Path.Combine(Ui.TempFolder(), "saved.xml");
-			XmlDocument saved = Save(form, xml);
+			XmlDocument saved = Ui.Save(form, xml);
 			Assert.Equal("Everything", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[1]/NAME").InnerText);
 			Assert.Equal("Docs", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[1]/FEATURE/NAME").InnerText);
 			Assert.Equal("New Feature", saved.SelectSingleNode("/POPULATEMSI/INSTALL/FEATURE[2]/NAME").InnerText);
@@ -257,6 +245,26 @@ namespace PopulateMSI.Tests
 		}
 
 		[Fact]
+		public void ComponentsOfASecondFeatureCountOnceTheListIsLeft()
+		{
+			PopulateMSIForm form = NewProjectOnFeaturePage();
+			FeaturePanel panel = form.featurepanel;
+			ListBox components = panel.FeatureComponents;
+			components.Focus();
+			components.SetSelected(components.FindString("bin."), false);
+
+			Ui.Click(panel, "AddFeature_Click");
+			panel.FeatureTree.SelectedNode.EndEdit(true);
+			components.Focus();
+			SelectComponent(components, "bin.");
+			form.NextButton.Focus();
+			Application.DoEvents();
+
+			Assert.True(panel.ValidatePanel(), panel.GetErrorText());
+			Ui.Close(form);
+		}
+
+		[Fact]
 		public void OpenRefusesAProjectWithoutHeader()
 		{
 			string xml = Path.Combine(Ui.TempFolder(), "bad.xml");
@@ -271,7 +279,7 @@ namespace PopulateMSI.Tests
 		}
 
 		[Fact]
-		public void WildcardsCheckAndUncheckTheMatchingFiles()
+		public void WildcardsCheckAndUncheckTheMatchingFilesAndACheckedFileChecksItsFolders()
 		{
 			PopulateMSIForm form = Ui.Start();
 			Ui.New(form, Ui.SourceFolder());
@@ -282,8 +290,14 @@ namespace PopulateMSI.Tests
 			names.Sort();
 			Assert.Equal(new string[] {"b.txt", "bin", "docs", "read me.txt"}, names);
 
+			Ui.Get<TextBox>(form.directorypanel, "Wildcards").Text = "b.*";
 			Ui.Click(form.directorypanel, "UncheckNodes_Click");
-			Assert.Empty(Checked(form.directorypanel.DirectoryTree.Nodes[0].Nodes, new List<string>()));
+			Assert.Equal(new string[] {"docs", "read me.txt"}, Checked(form.directorypanel.DirectoryTree.Nodes[0].Nodes, new List<string>()));
+
+			TreeNode root = form.directorypanel.DirectoryTree.Nodes[0];
+			root.Checked = false;
+			Node(root.Nodes, "a.dll").Checked = true;
+			Assert.Equal(new string[] {"app", "bin", "a.dll"}, Checked(form.directorypanel.DirectoryTree.Nodes, new List<string>()));
 			Ui.Close(form);
 		}
 

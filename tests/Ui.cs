@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -177,6 +178,27 @@ namespace PopulateMSI.Tests
 			box.Text = text;
 			next.Focus();
 			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Closes the window, saving the project to xml when asked, and reads it back.
+		/// </summary>
+		public static XmlDocument Save(PopulateMSIForm form, string xml)
+		{
+			Answer(() => form.Close(), Press("Yes"), Type(xml, "Save"));
+			XmlDocument saved = new XmlDocument();
+			saved.Load(xml);
+			return saved;
+		}
+
+		/// <summary>
+		/// Types the label into the box that the node's label edit opens and ends the edit as
+		/// the Enter key does.
+		/// </summary>
+		public static void Rename(TreeNode node, string label)
+		{
+			Find<TextBox>(node.TreeView, box => box.Visible).Text = label;
+			node.EndEdit(false);
 		}
 
 		public static T Find<T>(Control parent, Func<T, bool> match) where T : Control
