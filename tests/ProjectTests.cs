@@ -85,11 +85,8 @@ namespace PopulateMSI.Tests
 			Assert.Equal("earlier project", File.ReadAllText(earlier));
 
 			string xml = Path.Combine(Ui.TempFolder(), "saved.xml");
-			Ui.Answer(() => form.Close(), Ui.Press("Yes"), Ui.Type(xml, "Save"));
+			XmlDocument saved = Ui.Save(form, xml);
 			Assert.False(form.Visible);
-
-			XmlDocument saved = new XmlDocument();
-			saved.Load(xml);
 			XmlNode FILE = saved.SelectSingleNode("//FILE[NAME='a.dll']");
 			Assert.Equal("Saved", saved.SelectSingleNode("/POPULATEMSI/HEADER/NAME").InnerText);
 			Assert.Equal(2, FILE.SelectNodes("SHORTCUT").Count);
