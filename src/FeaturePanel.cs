@@ -42,11 +42,11 @@ namespace PopulateMSI
 		{
 			InitializeComponent();
 
-			System.Reflection.Assembly m_asmbly = System.Reflection.Assembly.GetExecutingAssembly();
+			System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
 
 			// Initialize the TreeView control.
 			System.Drawing.Bitmap FeatureImage;
-			FeatureImage = new Bitmap(m_asmbly.GetManifestResourceStream(
+			FeatureImage = new Bitmap(myAssembly.GetManifestResourceStream(
 										"PopulateMSI.Presentation.Images.FeatureImage.bmp"));
 
 			// The top-left pixel colour is used as the transparent colour, so the bitmap's
@@ -354,7 +354,7 @@ namespace PopulateMSI
 		//Load Features
 		public void LoadFeatures(string XPath, TreeNode ParentNode)
 		{
-			TreeNode ChildNode = new TreeNode();
+			TreeNode ChildNode;
 			PopulateMSIForm populatemsiform = (PopulateMSIForm)this.Parent;
 
 			// Each level of recursion appends "/FEATURE[n]". For example, the second subfeature of
@@ -434,7 +434,6 @@ namespace PopulateMSI
 			string name, xpath, nodeindex, component;
 			int nodecount, index;
 			PopulateMSIForm populatemsiform = (PopulateMSIForm)this.Parent;
-			TreeNode ChildNode = new TreeNode();
 
 			// Get the feature name
 			name = populatemsiform.businessfacade.QueryXMLNode(XPath + "/NAME");
@@ -484,7 +483,7 @@ namespace PopulateMSI
 		}
 
 		// Checks the Directory Nodes and Loads the Components into the 
-		// CHildNodes
+		// child nodes
 		public void InitComponents(TreeNode ParentNode)
 		{
 			// First Process Child Nodes
@@ -513,7 +512,7 @@ namespace PopulateMSI
 				BusinessFacade.DirectoryItem directoryitem = node.Tag as BusinessFacade.DirectoryItem;
 				string componentname = Utils.BuildComponentNameFromPath(directoryitem.Path + Path.DirectorySeparatorChar + directoryitem.Name);
 
-				// Conditions for assocoation of components are 
+				// Conditions for association of components are 
 				//	1. Have Files
 				//	2. Do not have Files and Do not have Directories
 				// Exclude Above these in all other cases
@@ -539,8 +538,6 @@ namespace PopulateMSI
 		// of type Directory Node
 		public bool HasDirectories(TreeNode ParentNode)
 		{
-			PopulateMSIForm populatemsiform = this.Parent as PopulateMSIForm;
-
 			foreach (TreeNode node in ParentNode.Nodes)
 			{
 				if(node.Tag as BusinessFacade.DirectoryItem != null)
@@ -552,8 +549,6 @@ namespace PopulateMSI
 		// of type File Node
 		public bool HasFiles(TreeNode ParentNode)
 		{
-			PopulateMSIForm populatemsiform = this.Parent as PopulateMSIForm;
-
 			foreach (TreeNode node in ParentNode.Nodes)
 			{
 				if(node.Tag as BusinessFacade.FileItem != null)
@@ -609,7 +604,7 @@ namespace PopulateMSI
 
 			FeatureTree.SelectedNode = ChildNode;
 
-			// Enable Label Editting Only for add
+			// Enable Label Editing Only for add
 			ChildNode.BeginEdit();
 		}
 
@@ -617,7 +612,7 @@ namespace PopulateMSI
 
 		private void FeatureTree_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)
 		{
-			// Swicch the Controls over to the Tag for the Tree Node
+			// Switch the Controls over to the Tag for the Tree Node
 			BusinessFacade.FeatureItem featureitem = (BusinessFacade.FeatureItem)e.Node.Tag;
 
 			FeatureTitle.Clear();
