@@ -74,24 +74,24 @@ namespace PopulateMSI
 
             // Each bitmap's top-left pixel is passed as the transparent mask colour, so that
             // colour is dropped wherever it appears in the image.
-            Bitmap DialogImage;
+            Bitmap image;
             // A missing resource name gives a null stream and the Bitmap constructor throws, so
             // the panel cannot be constructed if any image is absent from the assembly.
             Assembly myAssembly = Assembly.GetExecutingAssembly();
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.DialogImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0,0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.BlankLine.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.CheckBoxImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.ComboBoxImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.TextBoxImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.RadioButtonImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
-            DialogImage = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.TextImage.bmp"));
-            this.imagelist.Images.Add(DialogImage, DialogImage.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.DialogImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0,0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.BlankLine.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.CheckBoxImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.ComboBoxImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.TextBoxImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.RadioButtonImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
+            image = new System.Drawing.Bitmap(myAssembly.GetManifestResourceStream("PopulateMSI.Presentation.Images.TextImage.bmp"));
+            this.imagelist.Images.Add(image, image.GetPixel(0, 0));
 
             // Assigned after InitializeComponent because the tree does not exist before that call.
             CustomDialogTree.ImageList = this.imagelist;
@@ -430,10 +430,10 @@ namespace PopulateMSI
 
             XPath = XPath + "/CONTROL";
 
-            int numafiles;
+            int numcontrols;
             string XMLindex;
-            numafiles = (int)form.businessfacade.QueryXMLNodeCount(XPath);
-            for (int i = 0; i < numafiles; i++)
+            numcontrols = form.businessfacade.QueryXMLNodeCount(XPath);
+            for (int i = 0; i < numcontrols; i++)
             {
                 XMLindex = string.Format("[{0}]",i+1);
 
