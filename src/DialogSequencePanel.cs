@@ -135,9 +135,9 @@ namespace PopulateMSI {
     {
       // The cast assumes this panel sits directly on a PopulateMSIForm; any other parent throws
       // InvalidCastException.
-      PopulateMSIForm Parent = (PopulateMSIForm)this.Parent;
+      PopulateMSIForm parent = (PopulateMSIForm)this.Parent;
       {
-        int xmlNodes = Parent.businessfacade.QueryXMLNodeCount(@"/POPULATEMSI/UI/DIALOGSEQUENCE/NAME");
+        int xmlNodes = parent.businessfacade.QueryXMLNodeCount(@"/POPULATEMSI/UI/DIALOGSEQUENCE/NAME");
 
         string XPATH_NODE;
         string node;
@@ -148,7 +148,7 @@ namespace PopulateMSI {
           XPATH_NODE=
             string.Format(@"/POPULATEMSI/UI/DIALOGSEQUENCE/NAME[{0}]", node_index + 1);
           node=   // return node contents
-            Parent.businessfacade.QueryXMLNode( XPATH_NODE);
+            parent.businessfacade.QueryXMLNode( XPATH_NODE);
 
           // Only ticks boxes and never clears them; names other than these two are ignored.
           switch(node)

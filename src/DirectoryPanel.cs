@@ -369,7 +369,7 @@ namespace PopulateMSI
 
         }
         #endregion
-        #endregion #region Initialization & Destruction
+        #endregion Initialization & Destruction
 
         #region IPanelInterface Implementation
         /// <summary>
@@ -491,7 +491,7 @@ namespace PopulateMSI
             }
             return true;
         }
-        #endregion #region IPanelInterface Implementation
+        #endregion IPanelInterface Implementation
 
         #region Private Form Methods
         /// <summary>
@@ -706,9 +706,9 @@ namespace PopulateMSI
                 BusinessFacade.FileItem fileitem = (BusinessFacade.FileItem)e.Node.Tag;
                 // In MultiSimple mode each assignment to SelectedItem adds to the selection, so
                 // every stored shortcut ends up selected.
-                foreach (String shortcut1 in fileitem.Shortcuts)
+                foreach (String shortcut in fileitem.Shortcuts)
                 {
-                    Shortcuts.SelectedItem = shortcut1;
+                    Shortcuts.SelectedItem = shortcut;
                 }
 
                 BindControls(fileitem);
