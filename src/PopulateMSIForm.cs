@@ -736,7 +736,7 @@ namespace PopulateMSI
 				{
 					// Each path is written quoted, one per line. DeleteGeneratedFiles reads these
 					// same lines back, strips the quotes and deletes the files.
-					sw.WriteLine("\"{0}\"", (s));
+					sw.WriteLine("\"{0}\"", s);
 				}
 			}
 			return;
@@ -1677,7 +1677,7 @@ namespace PopulateMSI
 			}
 
 			// Moving back onto the output file panel restores the Build caption.
-			if ((IPanelInterface)Panels[currentpanelpos] != outputfilepanel)
+			if (Panels[currentpanelpos] != outputfilepanel)
 			{
 				NextButton.Text = "&Next >";
 			}
@@ -1686,14 +1686,14 @@ namespace PopulateMSI
 				NextButton.Text = "&Build";
 			}
 
-			if (((IPanelInterface)Panels[currentpanelpos] == customdialogpanel) &&
+			if ((Panels[currentpanelpos] == customdialogpanel) &&
 				(!dialogsequencepanel.CustomDialogs.Checked))
 			{
 				ShowPanel(false);
 			}
 
 			// This mirrors the Next handling: a second Back moves past the dialog sequence panel.
-			if ((IPanelInterface)Panels[currentpanelpos] == dialogsequencepanel)
+			if (Panels[currentpanelpos] == dialogsequencepanel)
 			{
 				BackButton.PerformClick();
 			}
@@ -1728,7 +1728,7 @@ namespace PopulateMSI
 			{
 
 				// The custom dialog panel is skipped unless custom dialogs were chosen.
-				if (((IPanelInterface)Panels[currentpanelpos] == customdialogpanel) &&
+				if ((Panels[currentpanelpos] == customdialogpanel) &&
 					(!dialogsequencepanel.CustomDialogs.Checked))
 				{
 					ShowPanel(true);
@@ -1736,7 +1736,7 @@ namespace PopulateMSI
 
 				// Landing on the dialog sequence panel by Next clicks Next again, and Back does
 				// the same in reverse, so this step is passed over in both directions.
-				if ((IPanelInterface)Panels[currentpanelpos] == dialogsequencepanel)
+				if (Panels[currentpanelpos] == dialogsequencepanel)
 				{
 					NextButton.PerformClick();
 				}
