@@ -59,11 +59,7 @@ namespace PopulateMSI.Tests
 			Assert.Contains("app.cab", Ui.Run("msiinfo", "streams " + msi));
 
 			string cab = Path.Combine(Ui.TempFolder(), "app.cab");
-			File.WriteAllText(cab, "");
-			using (Stream stream = File.OpenWrite(cab))
-			{
-				Ui.Run("sh", "-c \"msiinfo extract " + msi + " app.cab > '" + cab + "'\"");
-			}
+			Ui.Run("sh", "-c \"msiinfo extract " + msi + " app.cab > '" + cab + "'\"");
 			string files = Ui.Run("gcab", "-t \"" + cab + "\"");
 			foreach (string name in new string[] {"_setup.ini", "_a.dll", "_b.txt", "_read me.txt", "moddata.dat"})
 			{
